@@ -972,8 +972,8 @@ namespace Cave
 		{
 			labelAlert.Text = "";
 			Denizen d = cave[ixHere, iyHere, levHere].Denizen;
-			// Fighting the wizard turns the player into a toad half the time. Play still continues
-			// in this method afterwards.
+			// Fighting the wizard turns the player into a toad half the time. The round is still
+			// played out, but the game's outcome stays the toad.
 			if (d.Type == "wizard" & (random.Next(100) < 50))
 			{
 				ReportOutcome("toad", 0, -100);
@@ -1347,6 +1347,9 @@ namespace Cave
 		/// </summary>
 		void ReportOutcome(string result, int gold, int score)
 		{
+			// The first outcome of a turn is the game's outcome.
+			if (!GroupBoxOptions.Visible)
+				return;
 			Outcome outcomeGame = new Outcome(result, gold, score);
 			string messg = outcomeGame.Description();
 			// if recording scores then locate any previous file results and compare
