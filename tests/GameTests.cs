@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using Xunit;
@@ -64,7 +65,7 @@ namespace Cave.Tests
 				g.Blank();
 				g.Cell(2, 2, 0).Denizen = new Denizen("goblin");
 				g.Call("RefreshScreen");
-				g.Random.Values = new System.Collections.Generic.Queue<int>(new[] { 99, 0 });
+				g.Random.Values = new Queue<int>(new[] { 99, 0 });
 				g.Click("buttonAttack");
 				Assert.Contains("You slay the goblin", g.Text("labelAlert"));
 				Assert.Null(g.Cave[2, 2, 0].Denizen);
@@ -74,7 +75,7 @@ namespace Cave.Tests
 				g.Cell(2, 2, 0).Denizen = new Denizen("troll");
 				g.Set("gold", 5);
 				g.Call("RefreshScreen");
-				g.Random.Values = new System.Collections.Generic.Queue<int>(new[] { 99, 99, 10, 2 });
+				g.Random.Values = new Queue<int>(new[] { 99, 99, 10, 2 });
 				g.Click("buttonAttack");
 				Assert.Contains("The troll batters you", g.Text("labelAlert"));
 				Assert.Equal(80, g.Get<int>("life"));
