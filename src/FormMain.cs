@@ -124,8 +124,12 @@ namespace Cave
 								else
 									if (random.Next(100) < 30)
 										cave[i, j, k].Denizen = new Denizen("goblin");
+									else
+										cave[i, j, k].Denizen = null;
 								if (random.Next(100) < 75)
 									cave[i, j, k].Treasure = random.Next(2 * (k + 1));
+								else
+									cave[i, j, k].Treasure = 0;
 							}
 						}
 					}

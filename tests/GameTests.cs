@@ -20,6 +20,31 @@ namespace Cave.Tests
 				Assert.Equal(25, g.Cave[2, 2, 3].Treasure);
 				Assert.Equal("escaped,5,5\r\nunderground,0,-10\r\n", File.ReadAllText(g.ScoresFile));
 				Assert.True(Game.Control<Button>(g.Form, "buttonUp").Enabled);
+
+				// A first layout, which cannot reach the lair, gives cavern 0,0,0 a troll and
+				// gold; the second gives it neither and has stairs from the entrance down.
+				foreach (int layout in new[] { 1, 2 })
+				{
+					for (int i = 0; i < 5; i++)
+						for (int j = 0; j < 5; j++)
+							for (int k = 0; k < 4; k++)
+								foreach (int v in i + j + k == 0 ? (layout == 1 ? new[] { 0, 0, 0, 1 } : new[] { 0, 99, 99, 99 })
+									: layout == 2 && i == 2 && j == 2 && k == 0 ? new[] { 0, 99, 99, 99 } : new[] { 99 })
+									g.Random.Values.Enqueue(v);
+					for (int i = 0; i < 5; i++)
+						for (int j = 0; j < 5; j++)
+							for (int k = 0; k < 4; k++)
+							{
+								if (j < 4) g.Random.Values.Enqueue(99);
+								if (i < 4) g.Random.Values.Enqueue(99);
+								if (k < 3 && i + j + k == 0) { g.Random.Values.Enqueue(99); g.Random.Values.Enqueue(99); }
+								if (k < 3 && layout == 2 && i == 2 && j == 2) g.Random.Values.Enqueue(0);
+							}
+				}
+				g.Call("Form1_Load", g.Form, System.EventArgs.Empty);
+				Assert.True(g.Cave[0, 0, 0].Cavern && g.Cave[2, 2, 0].LinkDown);
+				Assert.Null(g.Cave[0, 0, 0].Denizen);
+				Assert.Equal(0, g.Cave[0, 0, 0].Treasure);
 			}
 		}
 
