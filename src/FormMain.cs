@@ -542,6 +542,7 @@ namespace Cave
 							}
 						}
 					}
+					pwhite.Dispose();
 				}
 
 				labelLevel.Text = "Level " + (levHere + 1).ToString();
@@ -966,7 +967,10 @@ namespace Cave
 				}
 			}
 			if (poison)
+			{
+				wbrush.Dispose();
 				wbrush = new SolidBrush(Color.Yellow);
+			}
 			// The bar width scales with life. A negative life would give a negative width.
 			e.Graphics.FillRectangle(wbrush, 0, 0, pictureBoxLife.ClientSize.Width * life / 100, pictureBoxLife.ClientSize.Height);
 			wbrush.Dispose();
@@ -1029,6 +1033,8 @@ namespace Cave
 		private void buttonApproach_Click(object sender, EventArgs e)
 		{
 			labelAlert.Text = "";
+			// Approaching ends the arrival, unless the wizard moves the player to a new cell.
+			entering = false;
 			switch (cave[ixHere, iyHere, levHere].Denizen.Type)
 			{
 				case "wizard":
@@ -1228,7 +1234,6 @@ namespace Cave
 				default:
 					break;
 			}
-			entering = false;
 			canRetreat = false;
 			Housekeeping();
 			RefreshScreen();
