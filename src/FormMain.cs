@@ -42,7 +42,7 @@ namespace Cave
 		private bool poison = false;
 		private int flask = 0;
 		private bool flooding = false;
-		private double levFlood = (double)(levSize - 1);
+		private double levFlood = levSize - 1;
 		Random random = new Random();
 		private bool recordScore = false;
 		private string dataFilePath;
@@ -221,7 +221,7 @@ namespace Cave
 			cavewidth = caveheight * xSize / (levSize * (ySize + 1));
 			if (cavewidth > (ClientSize.Width - GroupBoxOptions.Width) / 3)
 			{
-				double adjust = (double)((ClientSize.Width - GroupBoxOptions.Width) / 3) / (double)(cavewidth);
+				double adjust = (double)((ClientSize.Width - GroupBoxOptions.Width) / 3) / cavewidth;
 				cavewidth = (int)(adjust * cavewidth);
 				caveheight = (int)(adjust * caveheight);
 			}
@@ -570,7 +570,7 @@ namespace Cave
 					if (random.Next(400) < 1)
 					{
 						flooding = true;
-						levFlood = (double)(levSize - 1);
+						levFlood = levSize - 1;
 					}
 				}
 
@@ -589,7 +589,7 @@ namespace Cave
 				{
 					// The player is forced up or drowns only once the water reaches nearly a full
 					// level above the current one.
-					if ((double)(levHere) - levFlood > 0.99)
+					if (levHere - levFlood > 0.99)
 					{
 						if (cave[ixHere, iyHere, levHere].LinkUp)
 						{
@@ -605,9 +605,9 @@ namespace Cave
 					}
 				}
 
-				if (flooding & ((double)(levHere) - levFlood > 0.0))
+				if (flooding & (levHere - levFlood > 0.0))
 				{
-					int d = (int)(((double)(levHere) - levFlood) * 6.0);
+					int d = (int)((levHere - levFlood) * 6.0);
 					if (d > 0)
 						labelAlert.Text += "\nFlooding! Water depth " + d.ToString() + "'";
 					else
@@ -644,7 +644,7 @@ namespace Cave
 				// Gold picks itself up only when the player can see, there is no guardian, the
 				// cell is dry, and the gold was not left there by the player.
 				if ((cave[ixHere, iyHere, levHere].Denizen == null) & (cave[ixHere, iyHere, levHere].Treasure > 0)
-				& (!cave[ixHere, iyHere, levHere].GoldPut) & !((double)(levHere) - levFlood > 0.0) & lamp)
+				& (!cave[ixHere, iyHere, levHere].GoldPut) & !(levHere - levFlood > 0.0) & lamp)
 				{
 					// pick up gold
 					int tmp = cave[ixHere, iyHere, levHere].Treasure;
@@ -901,22 +901,22 @@ namespace Cave
 			j[0] = new Point(xLeft, yTop);
 			for (int i = 1; i < vside; i++)
 			{
-				j[i] = new Point(xLeft + jagrnd.Next(2 * jagsize) - jagsize, yTop + (int)(((double)i / (double)vside) * yHeight) + jagrnd.Next(2 * jagsize) - jagsize);
+				j[i] = new Point(xLeft + jagrnd.Next(2 * jagsize) - jagsize, yTop + (int)(((double)i / vside) * yHeight) + jagrnd.Next(2 * jagsize) - jagsize);
 			}
 			j[vside] = new Point(xLeft, yTop + yHeight);
 			for (int i = 1; i < hside; i++)
 			{
-				j[i + vside] = new Point(xLeft + (int)((((double)i / (double)hside) * xWidth)) + jagrnd.Next(2 * jagsize) - jagsize, yTop + yHeight + jagrnd.Next(2 * jagsize) - jagsize);
+				j[i + vside] = new Point(xLeft + (int)((((double)i / hside) * xWidth)) + jagrnd.Next(2 * jagsize) - jagsize, yTop + yHeight + jagrnd.Next(2 * jagsize) - jagsize);
 			}
 			j[hside + vside] = new Point(xLeft + xWidth, yTop + yHeight);
 			for (int i = 1; i < vside; i++)
 			{
-				j[i + hside + vside] = new Point(xLeft + xWidth + jagrnd.Next(2 * jagsize) - jagsize, yTop + (int)((1 - (double)i / (double)vside) * yHeight) + jagrnd.Next(2 * jagsize) - jagsize);
+				j[i + hside + vside] = new Point(xLeft + xWidth + jagrnd.Next(2 * jagsize) - jagsize, yTop + (int)((1 - (double)i / vside) * yHeight) + jagrnd.Next(2 * jagsize) - jagsize);
 			}
 			j[hside + (2 * vside)] = new Point(xLeft + xWidth, yTop);
 			for (int i = 1; i < hside; i++)
 			{
-				j[i + hside + (2 * vside)] = new Point(xLeft + (int)((1 - (double)i / (double)hside) * xWidth) + jagrnd.Next(2 * jagsize) - jagsize, yTop + jagrnd.Next(2 * jagsize) - jagsize);
+				j[i + hside + (2 * vside)] = new Point(xLeft + (int)((1 - (double)i / hside) * xWidth) + jagrnd.Next(2 * jagsize) - jagsize, yTop + jagrnd.Next(2 * jagsize) - jagsize);
 			}
 
 			return j;
@@ -1267,9 +1267,9 @@ namespace Cave
 		private void pictureBoxWater_Paint(object sender, PaintEventArgs e)
 		{
 
-			if (flooding & ((double)(levHere) - levFlood > 0.0))
+			if (flooding & (levHere - levFlood > 0.0))
 			{
-				int levh = (int)(pictureBoxWater.ClientSize.Height * (((double)(levHere) - levFlood)));
+				int levh = (int)(pictureBoxWater.ClientSize.Height * (levHere - levFlood));
 				using (Brush blue = new SolidBrush(Color.Blue))
 				{
 					using (Pen wwline = new Pen(Color.White))
@@ -1277,7 +1277,7 @@ namespace Cave
 						e.Graphics.FillRectangle(blue, 0, pictureBoxWater.ClientSize.Height - levh, pictureBoxWater.ClientSize.Width, pictureBoxWater.ClientSize.Height);
 						for (int i = 1; i <= 5; i++)
 						{
-							float tmp = (float)(pictureBoxWater.ClientSize.Height * (float)(i) / (float)(6));
+							float tmp = pictureBoxWater.ClientSize.Height * (float)i / 6;
 							e.Graphics.DrawLine(wwline, 0, tmp, pictureBoxWater.ClientSize.Width, tmp);
 						}
 					}
