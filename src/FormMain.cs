@@ -370,7 +370,6 @@ namespace Cave
 					Brush blit, wtemp;
 					int jj;
 					int seed;
-					Point[] jagg1, jagg2, jagg3, jagg4, jaggtmp;
 					Rectangle r2;
 					Font fsml;
 					int fsz;
@@ -445,33 +444,27 @@ namespace Cave
 										}
 										if (cave[j, i, levHere].Cavern)
 										{
-											jagg1 = JaggedRectangle(xx - r + yoff, yy - r + yoff, (2 * r), (2 * r), 8, 8, q, seed);
-											g.FillPolygon(blit, jagg1);
+											g.FillPolygon(blit, JaggedRectangle(xx - r + yoff, yy - r + yoff, (2 * r), (2 * r), 8, 8, q, seed));
 										}
 										else
 										{
-											jagg2 = JaggedRectangle(xx - r1 + yoff, yy - r1 + yoff, (2 * r1), (2 * r1), 4, 4, q, seed);
-											g.FillPolygon(blit, jagg2);
+											g.FillPolygon(blit, JaggedRectangle(xx - r1 + yoff, yy - r1 + yoff, (2 * r1), (2 * r1), 4, 4, q, seed));
 										}
 										if (cave[j, i, levHere].LinkNorth)
 										{
-											jagg3 = JaggedRectangle(xx - r1 + yoff, yy - s, (2 * r1), s, 1, 6, q, seed + 1);
-											g.FillPolygon(blit, jagg3);
+											g.FillPolygon(blit, JaggedRectangle(xx - r1 + yoff, yy - s, (2 * r1), s, 1, 6, q, seed + 1));
 										}
 										if (cave[j, i, levHere].LinkSouth)
 										{
-											jagg4 = JaggedRectangle(xx - r1 + yoff, yy, (2 * r1), s, 1, 6, q, seed + 2);
-											g.FillPolygon(blit, jagg4);
+											g.FillPolygon(blit, JaggedRectangle(xx - r1 + yoff, yy, (2 * r1), s, 1, 6, q, seed + 2));
 										}
 										if (cave[j, i, levHere].LinkEast)
 										{
-											jaggtmp = JaggedRectangle(xx, yy - r1 + yoff, s, (2 * r1), 6, 1, q, seed + 3);
-											g.FillPolygon(blit, jaggtmp);
+											g.FillPolygon(blit, JaggedRectangle(xx, yy - r1 + yoff, s, (2 * r1), 6, 1, q, seed + 3));
 										}
 										if (cave[j, i, levHere].LinkWest)
 										{
-											jaggtmp = JaggedRectangle(xx - s, yy - r1 + yoff, s, (2 * r1), 6, 1, q, seed + 4);
-											g.FillPolygon(blit, jaggtmp);
+											g.FillPolygon(blit, JaggedRectangle(xx - s, yy - r1 + yoff, s, (2 * r1), 6, 1, q, seed + 4));
 										}
 									}
 
