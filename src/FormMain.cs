@@ -640,9 +640,9 @@ namespace Cave
 				& (!cave[ixHere, iyHere, levHere].GoldPut) & !(levHere - levFlood > 0.0) & lamp)
 				{
 					// pick up gold
-					int tmp = cave[ixHere, iyHere, levHere].Treasure;
-					labelAlert.Text += "\nYou pick up " + tmp + " gold piece" + Plural(tmp);
-					gold += tmp;
+					int found = cave[ixHere, iyHere, levHere].Treasure;
+					labelAlert.Text += "\nYou pick up " + found + " gold piece" + Plural(found);
+					gold += found;
 					cave[ixHere, iyHere, levHere].Treasure = 0;
 				}
 
@@ -980,10 +980,10 @@ namespace Cave
 				ReportOutcome("toad", 0, -100);
 			}
 			// A win needs life at least random(0..99) * Toughness, so tougher foes need more life.
-			bool tmp = (!(life < (random.Next(100) * d.Toughness)));
+			bool playerWins = (!(life < (random.Next(100) * d.Toughness)));
 			// override if dragon and magic sword (defeats faint-hearts
-			if (d.Type == "dragon" && sword) tmp = true;
-			if (tmp)
+			if (d.Type == "dragon" && sword) playerWins = true;
+			if (playerWins)
 			{
 				labelAlert.Text += "\nYou slay the " + d.Type;
 				if (!lamp && d.Type == "goblin")
@@ -1011,10 +1011,10 @@ namespace Cave
 				{
 					// The player drops from 1 to all of their gold, and it goes into the cell's
 					// treasure.
-					int tmp1 = (random.Next(gold)) + 1;
-					labelAlert.Text += "\nYou drop " + tmp1 + " gold piece" + Plural(tmp1) + ".";
-					gold -= tmp1;
-					cave[ixHere, iyHere, levHere].Treasure = cave[ixHere, iyHere, levHere].Treasure + tmp1;
+					int dropped = (random.Next(gold)) + 1;
+					labelAlert.Text += "\nYou drop " + dropped + " gold piece" + Plural(dropped) + ".";
+					gold -= dropped;
+					cave[ixHere, iyHere, levHere].Treasure = cave[ixHere, iyHere, levHere].Treasure + dropped;
 				}
 			}
 			entering = false;
@@ -1262,12 +1262,12 @@ namespace Cave
 
 			if (flooding & (levHere - levFlood > 0.0))
 			{
-				int levh = (int)(pictureBoxWater.ClientSize.Height * (levHere - levFlood));
+				int waterh = (int)(pictureBoxWater.ClientSize.Height * (levHere - levFlood));
 				using (Brush blue = new SolidBrush(Color.Blue))
 				{
 					using (Pen wwline = new Pen(Color.White))
 					{
-						e.Graphics.FillRectangle(blue, 0, pictureBoxWater.ClientSize.Height - levh, pictureBoxWater.ClientSize.Width, pictureBoxWater.ClientSize.Height);
+						e.Graphics.FillRectangle(blue, 0, pictureBoxWater.ClientSize.Height - waterh, pictureBoxWater.ClientSize.Width, pictureBoxWater.ClientSize.Height);
 						for (int i = 1; i <= 5; i++)
 						{
 							float tmp = pictureBoxWater.ClientSize.Height * (float)i / 6;
